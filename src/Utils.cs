@@ -31,7 +31,7 @@ abstract class Utils
         {
             // FromFileTimeUtc throws on negative or out-of-range values, so those return this
             // fixed time instead of an exception.
-            return DateTime.FromFileTimeUtc(4294967295);
+            return DateTime.FromFileTimeUtc(uint.MaxValue);
         }
     }
 
