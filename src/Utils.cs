@@ -61,8 +61,7 @@ abstract class Utils
     {
         try
         {
-            string configPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\HearthstoneDeckTracker"
-                                                    + @"\config.xml";
+            string configPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\HearthstoneDeckTracker\config.xml";
             var doc = XDocument.Load(configPath);
             var root = doc.Root;
 
